@@ -39,16 +39,16 @@ namespace MelsaZo.License
         /// </summary>
         public SystemLicense CurrentLicense
         {
-            // On a cache miss this calls Load and stores its result for one hour. AddOrGetExisting
-            // keeps an entry that another caller added first, and the value is then read back from
-            // the cache.
+            // On a cache miss this calls Load and stores its result for one hour; a null result
+            // is not cached and is returned as null. AddOrGetExisting keeps an entry that another
+            // caller added first, and the value is then read back from the cache.
             get
             {
                 if (Cache[cacheKeyCurrentLicense] == null)
                 {
                     var absolute = DateTimeOffset.Now.AddHours(1);
                     var task = Load();
-                    Cache.AddOrGetExisting(cacheKeyCurrentLicense, task, absolute);
+                    if (task != null) Cache.AddOrGetExisting(cacheKeyCurrentLicense, task, absolute);
 
 
                 }
