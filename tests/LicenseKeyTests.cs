@@ -82,6 +82,10 @@ namespace MelsaZo.Tests
             Assert.Null(manage.ParseLicense(publicKey, AesKey, otherCipher + "|signed=" + signature));
         }
 
+    }
+
+    public class SystemLicenseTests
+    {
         [Fact]
         public void LicensedLists_ParseGoodNullAndMalformedText()
         {
