@@ -85,11 +85,11 @@ namespace MelsaZo.License
 
             string rootDir = Directory.GetCurrentDirectory();
             string licenseFileName = rootDir + "\\License.json";
-            FileStream example = File.Create(licenseFileName);
+            FileStream stream = File.Create(licenseFileName);
             byte[] buffer = new System.Text.UTF8Encoding().GetBytes(jsonLicense);
-            example.Write(buffer, 0, buffer.Length);
-            example.Flush();
-            example.Close();
+            stream.Write(buffer, 0, buffer.Length);
+            stream.Flush();
+            stream.Close();
             return 1;
         }
     }
