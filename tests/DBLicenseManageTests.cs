@@ -1,5 +1,5 @@
 /*
- * J4 to J8 through DBLicenseManage: the stored row, validity, the language sync, expiry dates and
+ * DBLicenseManage: the stored row, validity, the language sync, expiry dates and
  * this machine's hardware string.
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * J3: the key kept in License.json in the working folder.
+ * FileLicenseManage: the key kept in License.json in the working folder.
  */
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 /*
- * J1 and J2: parsing a key made with the test's own RSA key pair and AES key, the keys that give
+ * Parsing a key made with the test's own RSA key pair and AES key, the keys that give
  * "", and the licence's parsed lists.
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * J9 and J10: the store over a wrapped context, and the table naming of LicenseContext.
+ * The store over a wrapped context, and the table naming of LicenseContext.
  */
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
